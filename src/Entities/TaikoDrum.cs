@@ -3,9 +3,7 @@ using System.Reflection;
 using Celeste.Mod.Entities;
 using Microsoft.Xna.Framework;
 using Monocle;
-using MonoMod.Cil;
 using Celeste;
-using Celeste.Editor;
 
 namespace Celeste.Mod.VSRGEngineHelper.Entities
 {

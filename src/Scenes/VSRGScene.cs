@@ -9,7 +9,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MonoMod.Utils;
 using IEnumerator = System.Collections.IEnumerator;
 
 namespace Celeste.Mod.VSRGEngineHelper.Scenes;
