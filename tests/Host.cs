@@ -30,11 +30,21 @@ public static class Host
 			Engine.Instance.Frame();
 	}
 
+	/// <summary>
+	/// Holds a key for one frame, then steps the frame that lets it go.
+	/// </summary>
 	public static void Press(Keys key)
 	{
 		MInput.Held.Add(key);
 		Step();
 		MInput.Held.Remove(key);
+		Step();
+	}
+
+	public static void PressAt(Keys key, float songMs)
+	{
+		StepUntil(songMs);
+		Press(key);
 	}
 
 	public static EntityData Data(string name, float x, float y, params (string Key, object Value)[] values) =>
@@ -45,6 +55,8 @@ public static class Host
 	/// </summary>
 	public static Level Room(params EntityData[] entities)
 	{
+		// A test that failed in the pause menu may have left the events paused.
+		Audio.PauseGameplaySfx = false;
 		LevelData room = new() { Spawn = new Vector2(160f, 120f), HasCassetteBlocks = true };
 		room.Entities.AddRange(entities);
 		Engine.Scene = new LevelLoader(new Session(room));
@@ -55,7 +67,7 @@ public static class Host
 	/// <summary>
 	/// Opens the stage from a room on a chart written for the test, with a song of the given length.
 	/// </summary>
-	public static VSRGScene Stage(string chart, int songMs = 8000)
+	public static Level Stage(string chart, int songMs = 8000)
 	{
 		Level level = Room();
 		string path = Path.GetTempFileName();
@@ -64,13 +76,14 @@ public static class Host
 		Engine.Scene = new VSRGScene(level, "event:/test", path);
 		Step();
 		frames = 0;
-		return (VSRGScene)Engine.Scene;
+		return level;
 	}
 
 	/// <summary>
-	/// Steps to the stage frame whose song time (the timeline less 155 ms, plus GlobalOffset) is nearest to songMs.
+	/// Steps the stage until its next frame is the one whose song time (the timeline less 155 ms, plus GlobalOffset)
+	/// is nearest to songMs.
 	/// </summary>
-	public static void StepTo(float songMs)
+	public static void StepUntil(float songMs)
 	{
 		float frameMs = Engine.DeltaTime * 1000f;
 		Step((int)MathF.Round((songMs + 155f - VSRGEngineHelperModule.Settings.GlobalOffset) / frameMs) - 1 - frames);

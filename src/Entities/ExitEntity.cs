@@ -35,7 +35,6 @@ public class ExitEntity : Entity
 	{
 		// The three second pause lets the last judgements show before leaving.
 		yield return 3f;
-		// Passes 1e9 instead of the accuracy given to this entity.
-		Engine.Scene = new ResultsScene(ReturnTo, MaxCombo, 1e9f, HitResults, Chart);
+		Engine.Scene = new ResultsScene(ReturnTo, MaxCombo, Accuracy, HitResults, Chart);
 	}
 }

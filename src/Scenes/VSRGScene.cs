@@ -30,6 +30,7 @@ public class VSRGScene : Scene
 	private float gameDelay;
     private bool leaving;
     private string songEventName;
+    private string chartPath;
 	
 	private Texture2D receptorTexture;
 	private Texture2D receptorTextureD;
@@ -89,6 +90,7 @@ public class VSRGScene : Scene
 			GFX.Gui["vsrg/receptor/circle/receptorD"].Texture.Texture_Safe;
 		tailTexture = GFX.Gui["vsrg/note/t"].Texture.Texture_Safe;
 		songEventName = songPath;
+		chartPath = filePath;
 		Chart = Chart.Load(filePath);
 		RendererList.UpdateLists();
 		ApplyFrameRate(VSRGEngineHelperModule.Settings.FrameRate);
@@ -150,6 +152,8 @@ public class VSRGScene : Scene
 		}));
 		menu.Add(new TextMenu.Button(Dialog.Clean("vsrg_pause_restart")).Pressed(() =>
 		{
+		    Audio.PauseGameplaySfx = false;
+		    Engine.Scene = new VSRGScene(ReturnTo, songEventName, chartPath);
 		}));
 		menu.Add(new TextMenu.Button(Dialog.Clean("vsrg_pause_quit")).Pressed(() =>
 		{
@@ -224,18 +228,20 @@ public class VSRGScene : Scene
 		    songTime = interpolatedSongTime;
 		    
 		    audio.getDescription(out EventDescription audioLength);
-		    // The catch branch is what ends the song here: it sets exited and adds an ExitEntity,
-		    // which moves on to results. Nothing in the branch stops it from running again on
-		    // later frames.
+		    // The catch branch is what ends the song here: the first time, it sets exited and adds an
+		    // ExitEntity, which moves on to results.
 		    try
 		    {
 		        audioLength.getLength(out lengthMs);
 		    }
 		    catch
 		    {
-		        exited = true;
-		        ApplyFrameRate(60);
-		        Add(new ExitEntity(Vector2.Zero, ReturnTo, MaxCombo, CalculateAccuracy(HitResults, true), HitResults, Chart));
+		        if (!exited)
+		        {
+		            exited = true;
+		            ApplyFrameRate(60);
+		            Add(new ExitEntity(Vector2.Zero, ReturnTo, MaxCombo, CalculateAccuracy(HitResults, true), HitResults, Chart));
+		        }
 		    }
 		}
 		
