@@ -90,6 +90,17 @@ public static class Host
 	}
 
 	/// <summary>
+	/// The window's pixel where the last frame drew the given point of the 1920x1080 screen.
+	/// </summary>
+	public static Color Pixel(Vector2 screen)
+	{
+		Point at = Vector2.Transform(screen, Engine.ScreenMatrix).ToPoint();
+		Color[] pixel = new Color[1];
+		Engine.Instance.GraphicsDevice.GetBackBufferData(new Rectangle(at, new Point(1, 1)), pixel, 0, 1);
+		return pixel[0];
+	}
+
+	/// <summary>
 	/// What the last frame drew as text: the stage draws accuracy, combo and the last judgement.
 	/// </summary>
 	public static string[] Shown => ActiveFont.Drawn.ToArray();
