@@ -80,13 +80,13 @@ public static class Host
 	}
 
 	/// <summary>
-	/// Steps the stage until its next frame is the one whose song time (the timeline less 155 ms, plus GlobalOffset)
-	/// is nearest to songMs.
+	/// Steps the stage until its next frame is the one whose song time (the timeline less the stage's 155 ms) is
+	/// nearest to songMs.
 	/// </summary>
 	public static void StepUntil(float songMs)
 	{
 		float frameMs = Engine.DeltaTime * 1000f;
-		Step((int)MathF.Round((songMs + 155f - VSRGEngineHelperModule.Settings.GlobalOffset) / frameMs) - 1 - frames);
+		Step((int)MathF.Round((songMs + 155f) / frameMs) - 1 - frames);
 	}
 
 	/// <summary>
