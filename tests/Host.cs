@@ -15,12 +15,12 @@ namespace VSRGEngineHelper.Tests;
 /// </summary>
 public static class Host
 {
-	public const string Song = "event:/VSRGEngine/mononokes";
 	private static int frames;
 
 	static Host()
 	{
-		Audio.EventLengths[Song] = 8000;
+		// The length of the map object's default song, as the start gives it.
+		Audio.EventLengths["event:/VSRGEngine/mononokes"] = 8000;
 		new Engine(new VSRGEngineHelperModule()).RunOneFrame();
 	}
 
