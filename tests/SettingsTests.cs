@@ -64,6 +64,15 @@ public class SettingsTests : IDisposable
 	}
 
 	[Fact]
+	public void ANoteAlreadyPastTheBottomWhenTheStageOpensIsMissed()
+	{
+		Settings.ReceptorOffset = 400;
+		Host.Stage("1,0");
+		Host.Step();
+		Assert.Equal("MS", Host.Shown[2]);
+	}
+
+	[Fact]
 	public void GlobalOffsetMakesThePressThatIsJudgedOnTimeComeThatMuchEarlier()
 	{
 		Settings.GlobalOffset = 100;

@@ -295,9 +295,10 @@ public class VSRGScene : Scene
 		    float notePos = 888f + VSRGEngineHelperModule.Settings.ReceptorOffset - (note.TimingMs - songTime) * (0.25f * VSRGEngineHelperModule.Settings.ScrollSpeed);
 		    float releasePos = 888f + VSRGEngineHelperModule.Settings.ReceptorOffset - (note.EndingMs - songTime) * (0.25f * VSRGEngineHelperModule.Settings.ScrollSpeed);
 		    
-		    // Hold notes are never culled so their tails stay visible while the head is off
-		    // screen.
-		    if ((notePos < -100 || notePos > 1180) && !note.IsHold)
+		    // Only notes above the screen are culled, so one already past the bottom still reaches
+		    // the miss check. Hold notes are never culled so their tails stay visible while the head
+		    // is off screen.
+		    if (notePos < -100 && !note.IsHold)
 				continue;
 		    
 		    if (note.EndingMs > 0 && !(notePos < -100))
