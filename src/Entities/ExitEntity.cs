@@ -4,7 +4,6 @@ using Celeste.Mod.VSRGEngineHelper.Scenes;
 using Celeste.Mod.VSRGEngineHelper.Utils;
 using Microsoft.Xna.Framework;
 using Monocle;
-using IEnumerator = System.Collections.IEnumerator;
 
 namespace Celeste.Mod.VSRGEngineHelper.Entities;
 

@@ -3,7 +3,6 @@ using Monocle;
 using System.Collections;
 using Celeste.Mod.Entities;
 using Celeste.Mod.VSRGEngineHelper.Scenes;
-using IEnumerator = System.Collections.IEnumerator;
 
 namespace Celeste.Mod.VSRGEngineHelper.Entities;
 

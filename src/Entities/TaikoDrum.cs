@@ -3,7 +3,6 @@ using System.Reflection;
 using Celeste.Mod.Entities;
 using Microsoft.Xna.Framework;
 using Monocle;
-using Celeste;
 
 namespace Celeste.Mod.VSRGEngineHelper.Entities
 {

@@ -3,13 +3,10 @@ using Celeste.Mod.VSRGEngineHelper.Utils;
 using FMOD.Studio;
 using Monocle;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using IEnumerator = System.Collections.IEnumerator;
 
 namespace Celeste.Mod.VSRGEngineHelper.Scenes;
 
