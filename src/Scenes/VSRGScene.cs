@@ -102,8 +102,7 @@ public class VSRGScene : Scene
 	/// </summary>
 	public void ApplyFrameRate(int fps)
 	{
-		int TargetFps = fps;
-		Engine.Instance.TargetElapsedTime = new TimeSpan((long)Math.Round(1e7 / TargetFps));
+		Engine.Instance.TargetElapsedTime = new TimeSpan((long)Math.Round(1e7 / fps));
 	}
 	
     public override void Begin()
@@ -169,11 +168,8 @@ public class VSRGScene : Scene
 				if (ReturnTo != null)
 				{
 				    ApplyFrameRate(60);
-					if (ReturnTo != null)
-					{
-						ReturnTo.Session.Audio.Apply();
-						new FadeWipe(ReturnTo, wipeIn: true);
-					}
+					ReturnTo.Session.Audio.Apply();
+					new FadeWipe(ReturnTo, wipeIn: true);
 					// Reloads the level from its session rather than reusing the Level object that
 					// was left.
 					Engine.Scene = new LevelLoader(ReturnTo.Session);
@@ -181,10 +177,9 @@ public class VSRGScene : Scene
 			});
 		}));
 
-		TextMenu textMenu4 = menu;
 		// One handler serves continue, Esc and cancel. gameDelay is set to 0.1 when the game
 		// resumes.
-		Action onEsc = ( menu.OnPause = () =>
+		Action onEsc = menu.OnPause = () =>
 		{
 			Audio.PauseGameplaySfx = false;
 			Audio.ReleaseSnapshot(snapshot);
@@ -193,9 +188,9 @@ public class VSRGScene : Scene
 			PauseMenu = null;
 			gameActive = true;
 			menu.RemoveSelf();
-		});
-		textMenu4.OnESC = onEsc;
-		textMenu4.OnCancel = onEsc;
+		};
+		menu.OnESC = onEsc;
+		menu.OnCancel = onEsc;
 		
 		gameActive = false;
 		PauseMenu = menu;
@@ -456,7 +451,7 @@ public class VSRGScene : Scene
 		        note.ReleaseJudgement = judgement;
 		        // A hold with a missed release is never marked IsHit, so RenderColumn keeps
 		        // drawing it.
-		        if (note.ReleaseJudgement is "MA" or "PF" or "GR" || note.ReleaseJudgement == "OK") note.IsHit = true;
+		        if (note.ReleaseJudgement is "MA" or "PF" or "GR" or "OK") note.IsHit = true;
 		        HitResults.Add(judgement);
 		        break;
 		    }
