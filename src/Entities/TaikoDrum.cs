@@ -201,11 +201,11 @@ namespace Celeste.Mod.VSRGEngineHelper.Entities
     {
         public bool Don;
         private MTexture sprite;
-        private MTexture sprite2;
+        private MTexture frozenSprite;
         ParticleType katHit;
         ParticleType donHit;
         public TaikoDrum.Directions Direction;
-        private float death = 0f;
+        private float age = 0f;
         private int Bpm;
 
         public TaikoNote(Vector2 position, bool don, int bpm, TaikoDrum.Directions direction)
@@ -214,7 +214,7 @@ namespace Celeste.Mod.VSRGEngineHelper.Entities
             Bpm = bpm;
             Direction = direction;
             sprite = Don ? GFX.Game["objects/taiko/don"] : GFX.Game["objects/taiko/kat"];
-            sprite2 = Don ? GFX.Game["objects/taiko/dont"] : GFX.Game["objects/taiko/kant"];
+            frozenSprite = Don ? GFX.Game["objects/taiko/dont"] : GFX.Game["objects/taiko/kant"];
             Position = position;
             // This is a 16x16 box offset by 3 px, inset inside the note sprite.
             Collider = new Hitbox(16f, 16f, 3f, 3f);
@@ -279,9 +279,9 @@ namespace Celeste.Mod.VSRGEngineHelper.Entities
             }
             // Notes stop aging while the flag is set, so frozen notes stay until the flag clears.
             if (!level.Session.GetFlag("wc2_jaunt_thehorrors"))
-                death += Engine.DeltaTime;
+                age += Engine.DeltaTime;
             // A note despawns after 3 seconds of unfrozen time.
-            if (death > 3f)
+            if (age > 3f)
             {
                 RemoveSelf();
             }
@@ -294,7 +294,7 @@ namespace Celeste.Mod.VSRGEngineHelper.Entities
             // Frozen notes swap to the alternate sprite.
             if(!level.Session.GetFlag("wc2_jaunt_thehorrors"))
                 sprite.Draw(Position, new Vector2(1, 1));
-            else sprite2.Draw(Position, new Vector2(1, 1));
+            else frozenSprite.Draw(Position, new Vector2(1, 1));
         }
 
         public void OnPlayer(Player player)

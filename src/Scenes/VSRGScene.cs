@@ -69,7 +69,7 @@ public class VSRGScene : Scene
 	/// </summary>
 	private float lastAudioTime = 0f;
 	private float interpolatedSongTime = 0f;
-	private float lastFrameTime = 0f;
+	private float elapsedSinceAudioTime = 0f;
 
 	public VSRGScene(Level returnTo, string songPath, string filePath)
 	{
@@ -211,20 +211,20 @@ public class VSRGScene : Scene
 		    if (Math.Abs(exactSongTime - lastAudioTime) > 1f)
 		    {
 		        lastAudioTime = exactSongTime;
-		        lastFrameTime = 0f;
+		        elapsedSinceAudioTime = 0f;
 		    }
 		    
-		    interpolatedSongTime = lastAudioTime + lastFrameTime;
-		    lastFrameTime += Engine.DeltaTime * 1000f;
+		    interpolatedSongTime = lastAudioTime + elapsedSinceAudioTime;
+		    elapsedSinceAudioTime += Engine.DeltaTime * 1000f;
 		    
 		    songTime = interpolatedSongTime;
 		    
-		    audio.getDescription(out EventDescription audioLength);
+		    audio.getDescription(out EventDescription audioDescription);
 		    // The catch branch is what ends the song here: the first time, it sets exited and adds an
 		    // ExitEntity, which moves on to results.
 		    try
 		    {
-		        audioLength.getLength(out lengthMs);
+		        audioDescription.getLength(out lengthMs);
 		    }
 		    catch
 		    {
@@ -546,14 +546,14 @@ public class VSRGScene : Scene
 	    return VSRGEngineHelperModule.Settings.AltSkin ? GFX.Gui[$"vsrg/note/{column}"].Texture.Texture_Safe : GFX.Gui[$"vsrg/note/circle/{column}"].Texture.Texture_Safe;
     }
 
-    private Texture2D ReceptorTextureFromColumn(int column, bool status)
+    private Texture2D ReceptorTextureFromColumn(int column, bool pressed)
     {
-	    return VSRGEngineHelperModule.Settings.AltSkin ? GFX.Gui[$"vsrg/receptor/{column}receptor{PressedNote(status)}"].Texture.Texture_Safe : GFX.Gui[$"vsrg/receptor/circle/{column}receptor{PressedNote(status)}"].Texture.Texture_Safe;
+	    return VSRGEngineHelperModule.Settings.AltSkin ? GFX.Gui[$"vsrg/receptor/{column}receptor{PressedSuffix(pressed)}"].Texture.Texture_Safe : GFX.Gui[$"vsrg/receptor/circle/{column}receptor{PressedSuffix(pressed)}"].Texture.Texture_Safe;
     }
 
-    private string PressedNote(bool status)
+    private string PressedSuffix(bool pressed)
     {
-	    return status ? "D" : "";
+	    return pressed ? "D" : "";
     }
     
 	public void SetSong(string song = null)
