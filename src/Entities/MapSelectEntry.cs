@@ -34,7 +34,7 @@ public class MapSelectEntry : Entity
 	{
 		if (!talking)
 		{
-			((Level)base.Scene).PauseLock = true;
+			((Level)Scene).PauseLock = true;
 			talking = true;
 			
 			Add(new Coroutine(InteractRoutine(player)));
@@ -60,7 +60,7 @@ public class MapSelectEntry : Entity
 			yield return null;
 		}
 		talking = false;
-		((Level)base.Scene).PauseLock = false;
+		((Level)Scene).PauseLock = false;
 		
 		player.StateMachine.State = Player.StNormal;
 	}

@@ -9,7 +9,7 @@ namespace Celeste.Mod.VSRGEngineHelper.Entities
     /// <summary>
     /// Both entity IDs map to this class, so levels placed under either name load it.
     /// </summary>
-    [CustomEntity(new string[] { "VSRGEngineHelper/TaikoDrum", "FusionCollab2025/TaikoDrum" })]
+    [CustomEntity("VSRGEngineHelper/TaikoDrum", "FusionCollab2025/TaikoDrum")]
     [Tracked(false)]
     public class TaikoDrum : Entity
     {
@@ -293,8 +293,8 @@ namespace Celeste.Mod.VSRGEngineHelper.Entities
             if (Scene is not Level level) return;
             // Frozen notes swap to the alternate sprite.
             if(!level.Session.GetFlag("wc2_jaunt_thehorrors"))
-                sprite.Draw(Position, new Vector2(1, 1));
-            else frozenSprite.Draw(Position, new Vector2(1, 1));
+                sprite.Draw(Position, Vector2.One);
+            else frozenSprite.Draw(Position, Vector2.One);
         }
 
         public void OnPlayer(Player player)
